@@ -252,6 +252,23 @@ namespace JALDERO.Bussiness
                 return null;
             }
         }
+
+        public virtual T GetEntityBySqlComm<T>(string SqlComm)
+        {
+            if (SqlComm == null || SqlComm == string.Empty)
+                return default(T);
+            try
+            {
+                object entity = Activator.CreateInstance<T>();
+                JALDERO.SPL.ORM.ObjectMapper obj = new JALDERO.SPL.ORM.ObjectMapper(entity, SqlComm);
+                obj.SqlComm = SqlComm;
+                return (T)obj.DataTableToObject();
+            }
+            catch
+            {
+                return default(T);
+            }
+        }
         public virtual DataTable GetDataBySqlComm(string SqlComm)
         {
             if (SqlComm == null || SqlComm == string.Empty)

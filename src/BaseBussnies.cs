@@ -574,7 +574,7 @@ namespace JALDERO.Bussiness
                 return this.GetEntitys<t_set_datagrid>("entity='" + tableName.Replace("'", "''") + "'").First().name;
             }
 
-            return tk.First() == null ? "ID" : tk.First().ColName;
+            return tk.FirstOrDefault() == null ? "ID" : tk.First().ColName;
         }
 
         /// <summary>
@@ -800,7 +800,7 @@ namespace JALDERO.Bussiness
 
             IList<BaseEntity> iList = new List<BaseEntity>();
 
-            for (var i = 0; i < id.Length - 1; i++)
+            for (var i = 0; i < id.Length; i++)
             {
                 var w = this.GetEntityById(id[i]);
                 iList.Add(w);
@@ -923,11 +923,11 @@ namespace JALDERO.Bussiness
             t_set_entity en = null;
             if (entity is DataTableBaseEntity)
             {
-                en = this.GetEntityByCondition<t_set_entity>("name='" + (this.entity.GetTableName() ?? "").Replace("'", "''") + "'");
+                en = this.GetEntityByCondition<t_set_entity>("name='" + (entity.GetTableName() ?? "").Replace("'", "''") + "'");
             }
             else
             {
-                en = this.GetEntityByCondition<t_set_entity>("name='" + this.entity.GetType().Name + "'");
+                en = this.GetEntityByCondition<t_set_entity>("name='" + entity.GetType().Name + "'");
             }
 
             if (en == null)
@@ -941,7 +941,7 @@ namespace JALDERO.Bussiness
                                func = check;
                                msg = func(entity);
                                ".Replace("{0}", en.role_script).Replace("[B]", "'");
-            var w = JALDERO.RuleEngine.Core.RoleRuntimeHost.CheckData(this.entity, s, page);
+            var w = JALDERO.RuleEngine.Core.RoleRuntimeHost.CheckData(entity, s, page);
             return w;
           
         }

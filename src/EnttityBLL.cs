@@ -10,6 +10,7 @@ namespace JALDERO.Bussiness
         }
 
         public EnttityBLL(BaseEntity obj)
+            : base(obj)
         {
         }
     }

@@ -60,10 +60,9 @@ namespace JALDERO.Bussiness
                     }
                 }
 
-                // Past max_num the stored value goes back to start_num, while this call still
-                // returns the value past the limit.
+                // Past max_num the sequence restarts: this call hands out start_num and stores it.
                 if (rst > entity.max_num)
-                    entity.cur_num = entity.start_num;
+                    entity.cur_num = rst = entity.start_num;
                 else
                     entity.cur_num = rst;
 
@@ -119,27 +118,25 @@ namespace JALDERO.Bussiness
             if (count > 0)
             {
                 t_sys_sequence entity = seqlist.First();
-                // The day check runs before the step is added, so the first number of a new day is
-                // 1 + step, for example 2 with step 1.
+                curseq = (int)entity.cur_num;
+                step = (int)entity.step;
+
+                rst = curseq + step;
+
+                // The first call of a new day hands out 1, as the other overload does.
                 if (type == "date")
                 {
                     if (entity.current_date.ToString("yyyyMMdd") != DateTime.Now.ToString("yyyyMMdd"))
                     {
                         entity.current_date = DateTime.Now;
                         entity.start_num = 1;
-                        entity.cur_num = 1;
+                        rst = 1;
                     }
                 }
 
-                curseq = (int)entity.cur_num;
-                step = (int)entity.step;
-
-                rst = curseq + step;
-
-                // Wrap rule as above: the stored value restarts at start_num and the returned
-                // value does not.
+                // Wrap rule as above.
                 if (rst > entity.max_num)
-                    entity.cur_num = entity.start_num;
+                    entity.cur_num = rst = entity.start_num;
                 else
                     entity.cur_num = rst;
 

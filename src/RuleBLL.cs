@@ -52,6 +52,7 @@ namespace JALDERO.Bussiness
         /// </summary>
         /// <param name="obj">The obj.</param>
         public RuleBLL(BaseEntity obj)
+            : base(obj)
         {
 
         }
