@@ -20,8 +20,10 @@ namespace JALDERO.DAL
         /// On the default connection.
         /// </summary>
         public DbSql()
-            : this(DataContext.Default.DbConnention, DataContext.Default.DbType)
         {
+            var dataContext = DataContext.Default;
+            _connection = dataContext.DbConnention;
+            _dbType = dataContext.DbType;
         }
 
         public DbSql(string conn, string dbType)

@@ -11,7 +11,7 @@ namespace JALDERO.DBModule
         /// <summary>
         /// The connectionStrings entry of the program's config file that gives the default connection.
         /// </summary>
-        public const string DefaultConnName = "defualtConnString";
+        private const string DefaultConnName = "defualtConnString";
 
         public string DbConnention { get; set; }
 
