@@ -87,7 +87,8 @@ namespace JALDERO.SPL.ORM
 
         private DataTable GetDataTable(string sql)
         {
-            return new DbSql(DataContext.DbConnention, DataContext.DbType).GetDataTable(sql);
+            var dataContext = DataContext;
+            return new DbSql(dataContext.DbConnention, dataContext.DbType).GetDataTable(sql);
         }
 
         /// <summary>
