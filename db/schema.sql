@@ -22,7 +22,8 @@ create table t_set_entity (
     table_name nvarchar(100),
     key_field nvarchar(100),
     bussiness_config nvarchar(500),
-    role_script ntext
+    role_script ntext,
+    sort int
 );
 
 create table t_set_datagrid (

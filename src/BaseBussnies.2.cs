@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace JALDERO.Bussiness
 {
@@ -14,7 +15,7 @@ namespace JALDERO.Bussiness
             get 
             {
                 if (instance == null)
-                    return new BaseBussnies<TEntity>();
+                    instance = new BaseBussnies<TEntity>();
                 return instance; 
             }
             set { instance = value; }
@@ -290,7 +291,7 @@ namespace JALDERO.Bussiness
                 return null;
             try
             {
-                SqlComm = (iTop > 0) ? SqlComm.ToLower().Replace("select", "select top " + iTop.ToString()) : SqlComm;
+                SqlComm = (iTop > 0) ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1) : SqlComm;
                 string orderString = ((this.Order == "") || (this.Order == null)) ? "" : " Order by " + this.Order;
                 orderString = (orderString == "") ? " " : orderString + ((this.Desc == "Yes") ? " Desc " : " Asc");
                 JALDERO.SPL.ORM.TObject<TEntity> obj = new JALDERO.SPL.ORM.TObject<TEntity>(SqlComm);
@@ -310,7 +311,7 @@ namespace JALDERO.Bussiness
                 return null;
             try
             {
-                SqlComm = (iTop > 0) ? SqlComm.ToLower().Replace("select", "select top " + iTop.ToString()) : SqlComm;
+                SqlComm = (iTop > 0) ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1) : SqlComm;
                 string orderString = ((this.Order == "") || (this.Order == null)) ? "" : " Order by " + this.Order;
                 orderString = (orderString == "") ? " " : orderString + ((this.Desc == "Yes") ? " Desc " : " Asc");
                 JALDERO.SPL.ORM.ObjectMapper obj = new JALDERO.SPL.ORM.ObjectMapper(SqlComm);
@@ -335,7 +336,7 @@ namespace JALDERO.Bussiness
                 return null;
             try
             {
-                SqlComm = (iTop > 0) ? SqlComm.ToLower().Replace("select", "select top " + iTop.ToString()) : SqlComm;
+                SqlComm = (iTop > 0) ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + iTop.ToString(), 1) : SqlComm;
                 string orderString = ((this.Order == "") || (this.Order == null)) ? "" : " Order by " + this.Order;
                 orderString = (orderString == "") ? " " : orderString + ((this.Desc == "Yes") ? " Desc " : " Asc");
                 JALDERO.SPL.ORM.ObjectMapper obj = new JALDERO.SPL.ORM.ObjectMapper(entity);
@@ -356,7 +357,7 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual IList<JALDERO.DBModule.BaseEntity> GetEntitysSplitPage(string Condition)
         {
-            Order = (Order == "") ? entity.getKey() : Order;
+            Order = string.IsNullOrEmpty(Order) ? entity.getKey() : Order;
             string SqlComm = string.Empty;
             try
             {
@@ -383,13 +384,13 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual DataTable GetDataTableSplitPage(string Condition)
         {
-            Order = (Order == "") ? entity.getKey() : Order;
+            Order = string.IsNullOrEmpty(Order) ? entity.getKey() : Order;
             string SqlComm = string.Empty;
             try
             {
                 string orderString = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + "  ";
                 orderString = string.IsNullOrEmpty(orderString) ? " " : orderString + ((this.Desc == "Yes") ? " Desc) " : " Asc) ");
-                if (orderString == "")
+                if (orderString == " ")
                 {
                     orderString = "(order by id desc) ";
                 }
@@ -432,7 +433,7 @@ namespace JALDERO.Bussiness
         public int GetRowCount(string Condition)
         {
             if (entity == null)
-                return new JALDERO.DAL.DbSql().GetRowCount(entity.GetTableName(), Condition);
+                return new JALDERO.DAL.DbSql().GetRowCount(Activator.CreateInstance<TEntity>().GetTableName(), Condition);
             return new JALDERO.DAL.DbSql(entity.DataContext.DbConnention, entity.DataContext.DbType).GetRowCount(entity.GetTableName(), Condition);
         }
 
@@ -447,7 +448,7 @@ namespace JALDERO.Bussiness
                     fields += ",sum(" + field + ") as " + field;
             }
             IList<JALDERO.DBModule.BaseEntity> list = GetEntitysBySqlComm("select " + fields + " from " + entity.getTableName() + " where " + Condition);
-            return list[0];
+            return list == null ? null : list.FirstOrDefault();
         }
     }
 }

@@ -8,6 +8,7 @@ using JALDERO.SPL.ORM;
 using System;
 using System.Data;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace JALDERO.Bussiness
 {
@@ -410,13 +411,13 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual DataTable GetDataTableSplitPage(string Condition)
         {
-            this.Order = this.Order == "" ? EntityExtend.getKey(this.entity) : this.Order;
+            this.Order = string.IsNullOrEmpty(this.Order) ? EntityExtend.getKey(this.entity) : this.Order;
             var result = string.Empty;
             try
             {
                 var Odr = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + "  ";
                 Odr = string.IsNullOrEmpty(Odr) ? " " : Odr + (Desc == "Yes" ? " Desc) " : " Asc) ");
-                if (Odr == "")
+                if (Odr == " ")
                 {
                     Odr = "(order by id desc) ";
                 }
@@ -514,7 +515,7 @@ namespace JALDERO.Bussiness
 
             try
             {
-                SqlComm = this.iTop > 0 ? SqlComm.ToLower().Replace("select", "select top " + this.iTop) : SqlComm;
+                SqlComm = this.iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + this.iTop, 1) : SqlComm;
                 var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
                 return new ObjectMapper(this.entity) { SqlComm = SqlComm + " " + odStr }.DatatableToObject();
             }
@@ -536,7 +537,7 @@ namespace JALDERO.Bussiness
 
             try
             {
-                SqlComm = this.iTop > 0 ? SqlComm.ToLower().Replace("select", "select top " + this.iTop) : SqlComm;
+                SqlComm = this.iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + this.iTop, 1) : SqlComm;
                 var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
                 return new TObject<T>(SqlComm) { SqlComm = SqlComm + " " + odStr }.DatatableToObject<T>();
             }
@@ -645,7 +646,7 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual IList<BaseEntity> GetEntitysSplitPage(string Condition)
         {
-            this.Order = this.Order == "" ? EntityExtend.getKey(this.entity) : this.Order;
+            this.Order = string.IsNullOrEmpty(this.Order) ? EntityExtend.getKey(this.entity) : this.Order;
             var result = string.Empty;
             try
             {
@@ -840,6 +841,7 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual IList<BaseEntity> GetEntitysSplitPage()
         {
+            this.Order = string.IsNullOrEmpty(this.Order) ? EntityExtend.getKey(this.entity) : this.Order;
             var result = string.Empty;
             try
             {
@@ -910,9 +912,9 @@ namespace JALDERO.Bussiness
             {
                 msg = this.RunScript(entity, page);
             }
-            catch
+            catch (Exception e)
             {
-                return msg;
+                return e.Message;
             }
 
             return msg;
@@ -970,9 +972,7 @@ namespace JALDERO.Bussiness
                     this.GetEntityByCondition<TableInfoStruc>("TableName='" + dtb.TableName.Replace("'", "''") + "' and sort='1'");
                 if (w == null)
                 {
-                    Order = "sort";
-                    Desc = "No";
-                    string key = this.GetEntitys<t_set_entity>("table_name='" + dtb.TableName.Replace("'", "''") + "'").First().key_field;
+                    string key = new BaseBussnies { Order = "sort", Desc = "No" }.GetEntitys<t_set_entity>("table_name='" + dtb.TableName.Replace("'", "''") + "'")?.FirstOrDefault()?.key_field;
                     if (string.IsNullOrEmpty(key))
                     {
                         return "id";
@@ -1066,7 +1066,7 @@ namespace JALDERO.Bussiness
             }
             catch (Exception e)
             {
-                msg = "信息源:" + e.Source + "/r/n消息:" + e.Message;
+                msg = "信息源:" + e.Source + "\r\n消息:" + e.Message;
                 XTrace.WriteLine("-------------------------------SqlCommand Error---------------------------------");
                 XTrace.WriteLine(msg);
                 XTrace.WriteLine(SqlCommand);

@@ -10,7 +10,7 @@ namespace JALDERO.Bussiness
     /// </summary>
     public static class EntityExtend
     {
-        public static int getGuid(this BaseEntity entity)
+        public static object getGuid(this BaseEntity entity)
         {
             Type t = entity.GetType();
             try
@@ -22,7 +22,7 @@ namespace JALDERO.Bussiness
                     TableAttribute tableAttr = attr as TableAttribute;
                     if (null != tableAttr)
                     {
-                        return (int)Globals.GetPropertyValue(entity, tableAttr.Guid);
+                        return Globals.GetPropertyValue(entity, tableAttr.Guid);
                     }
                 }
             }

@@ -18,7 +18,7 @@ namespace JALDERO.Bussiness
                 var k = base.Insert();
                 if (k)
                 {
-                    this.AfterUpdate();
+                    this.AfterInsert();
                 }
 
                 return k;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using JALDERO.DBModule;
+using JALDERO.DBModule.Sys;
 using Xunit;
 
 namespace JALDERO.Bussiness.Tests
@@ -53,6 +54,13 @@ namespace JALDERO.Bussiness.Tests
             Assert.Equal("ID", bll.GetTableKey("t_log"));
             Assert.Equal("id", bll.entity.getKey());
             Assert.Equal(Fields(bll)["id"], bll.entity.GetKeyFieldValue());
+
+            // A table that V_TableInfoStruc does not list takes its key from t_set_entity, else "id".
+            var elsewhere = new BaseBussnies(new DataTableBaseEntity { TableName = "t_elsewhere" });
+            Assert.Equal("id", elsewhere.GetKeyField());
+            Assert.True(new BaseBussnies(new t_set_entity { name = "elsewhere", table_name = "t_elsewhere", key_field = "code" }).Insert());
+            Assert.Equal("code", elsewhere.GetKeyField());
+            Assert.Null(elsewhere.Order);
         }
 
         [Fact]

@@ -49,6 +49,9 @@ namespace JALDERO.Bussiness.Tests
             Assert.Equal("", bll.CheckData(named, new object()));
             Assert.Equal("CheckData()", new CheckingBLL().CheckData(new Item()));
 #pragma warning restore CS0618
+
+            Configure("Item", null, "return e.nothing.length;");
+            Assert.Contains("length", new BaseBussnies().CheckData(new Item(), null));
         }
 
         [Fact]

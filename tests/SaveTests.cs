@@ -54,12 +54,13 @@ namespace JALDERO.Bussiness.Tests
         }
 
         [Fact]
-        public void RuleBLL_inserts_the_entity_it_was_made_with()
+        public void RuleBLL_and_EnttityBLL_insert_the_entity_they_were_made_with()
         {
             var person = new Person { name = "ann", age = 30 };
 
             Assert.True(new RuleBLL(person).Insert());
             Assert.Equal("ann", new BaseBussnies().GetEntityById<Person>(person.id).name);
+            Assert.True(new EnttityBLL(new Person { name = "bob" }).Insert());
         }
 
         [Fact]

@@ -76,6 +76,24 @@ namespace JALDERO.Bussiness.Tests
             bll.Desc = "Yes";
             bll.PageIndex = 1;
             Assert.Equal(new[] { "e", "d" }, bll.GetEntitysSplitPage().Cast<Person>().Select(p => p.name));
+
+            // With no Order, a page is in the order of the key, or of id descending where there is no key.
+            var byKey = bll.GetEntitys<Person>().OrderBy(p => p.id.ToString(), StringComparer.Ordinal).Select(p => p.name).ToList();
+            Func<BaseBussnies> plain = () => new BaseBussnies(new Person()) { PageSize = 2, PageIndex = 2 };
+            Func<BaseBussnies<Person>> plainGeneric = () => new BaseBussnies<Person>(new Person()) { PageSize = 2, PageIndex = 2 };
+            Assert.Equal(byKey.Skip(2).Take(2), plain().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
+            Assert.Equal(byKey.Skip(2).Take(2), plain().GetEntitysSplitPage().Cast<Person>().Select(p => p.name));
+            Assert.Equal(byKey.Skip(2).Take(2), plain().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(byKey.Skip(2).Take(2), plainGeneric().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
+            Assert.Equal(byKey.Skip(2).Take(2), plainGeneric().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+            var byIdDesc = Enumerable.Reverse(byKey).Take(2);
+            Assert.Equal(byIdDesc, new BaseBussnies(new Keyless()) { PageSize = 2, PageIndex = 1 }.GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(byIdDesc, new BaseBussnies<Keyless>(new Keyless()) { PageSize = 2, PageIndex = 1 }.GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+        }
+
+        [Table(TableName = "t_person")]
+        public class Keyless : BaseEntity
+        {
         }
 
         [Fact]
@@ -86,6 +104,7 @@ namespace JALDERO.Bussiness.Tests
             var generic = new BaseBussnies<Person>(new Person());
 
             Assert.Equal(1, generic.GetRowCount("age > 40"));
+            Assert.Equal(1, new BaseBussnies<Person>().GetRowCount("age > 40"));
             Assert.Equal(80, ((Person)generic.GetSum(new[] { "age" }, "1=1")).age);
             Assert.Equal(2, generic.RunSqlCommand("update t_person set age = age + 1"));
             Assert.Equal(2, new BaseBussnies().RunSqlCommand("update t_person set age = age + 1"));
@@ -124,7 +143,7 @@ namespace JALDERO.Bussiness.Tests
             Assert.Equal("id", person.getKey());
             Assert.Equal("t_person", person.getTableName());
             Assert.Equal(7, item.getGuid());
-            Assert.Equal(0, person.getGuid());
+            Assert.Equal(person.id, person.getGuid());
             Assert.Equal(person.id, person.GetKeyFieldValue());
             Assert.Equal("insert into t_person ([id],[name],[age],[create_user]) values (@id,@name,@age,@create_user)", new BaseBussnies().GetSqlCommand(person));
             Assert.Equal(new BaseBussnies().GetSqlCommand(item), new BaseBussnies<Item>().GetSqlCommand(item));
