@@ -79,13 +79,14 @@ namespace JALDERO.Bussiness.Tests
 
             // With no Order, a page is in the order of the key, or of id descending where there is no key.
             var byKey = bll.GetEntitys<Person>().OrderBy(p => p.id.ToString(), StringComparer.Ordinal).Select(p => p.name).ToList();
+            var secondPage = byKey.Skip(2).Take(2).ToList();
             Func<BaseBussnies> plain = () => new BaseBussnies(new Person()) { PageSize = 2, PageIndex = 2 };
             Func<BaseBussnies<Person>> plainGeneric = () => new BaseBussnies<Person>(new Person()) { PageSize = 2, PageIndex = 2 };
-            Assert.Equal(byKey.Skip(2).Take(2), plain().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
-            Assert.Equal(byKey.Skip(2).Take(2), plain().GetEntitysSplitPage().Cast<Person>().Select(p => p.name));
-            Assert.Equal(byKey.Skip(2).Take(2), plain().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
-            Assert.Equal(byKey.Skip(2).Take(2), plainGeneric().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
-            Assert.Equal(byKey.Skip(2).Take(2), plainGeneric().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(secondPage, plain().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
+            Assert.Equal(secondPage, plain().GetEntitysSplitPage().Cast<Person>().Select(p => p.name));
+            Assert.Equal(secondPage, plain().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
+            Assert.Equal(secondPage, plainGeneric().GetEntitysSplitPage("").Cast<Person>().Select(p => p.name));
+            Assert.Equal(secondPage, plainGeneric().GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
             var byIdDesc = Enumerable.Reverse(byKey).Take(2);
             Assert.Equal(byIdDesc, new BaseBussnies(new Keyless()) { PageSize = 2, PageIndex = 1 }.GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
             Assert.Equal(byIdDesc, new BaseBussnies<Keyless>(new Keyless()) { PageSize = 2, PageIndex = 1 }.GetDataTableSplitPage("").Rows.Cast<DataRow>().Select(r => r["name"]));
