@@ -427,7 +427,7 @@ namespace JALDERO.Bussiness
                          + ((this.PageIndex - 1) * this.PageSize);
                 return new ObjectMapper(this.entity) { SqlComm = result }.GetDataBySqlComm();
             }
-            catch (Exception e)
+            catch
             {
                 return null;
             }
@@ -519,7 +519,7 @@ namespace JALDERO.Bussiness
                 var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
                 return new ObjectMapper(this.entity) { SqlComm = SqlComm + " " + odStr }.DatatableToObject();
             }
-            catch (Exception e)
+            catch
             {
                 return null;
             }
@@ -541,7 +541,7 @@ namespace JALDERO.Bussiness
                 var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
                 return new TObject<T>(SqlComm) { SqlComm = SqlComm + " " + odStr }.DatatableToObject<T>();
             }
-            catch (Exception e)
+            catch
             {
                 return null;
             }
@@ -655,7 +655,7 @@ namespace JALDERO.Bussiness
                          + (string.IsNullOrEmpty(Condition) ? string.Empty : " where " + Condition) + ") A WHERE RowNumber > " + ((this.PageIndex - 1) * this.PageSize) + " order by RowNumber";
                 return new ObjectMapper(this.entity) { SqlComm = result }.DatatableToObject();
             }
-            catch (Exception e)
+            catch
             {
                 return null;
             }
@@ -752,8 +752,7 @@ namespace JALDERO.Bussiness
             }
 
             var dia = Dialects.GetDialect(this.entity);
-            var ll = this.GetEntitysBySqlComm(dia.SelectAllCommand() + " where " + Condition);
-            return ll;
+            return this.GetEntitysBySqlComm(dia.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -771,9 +770,7 @@ namespace JALDERO.Bussiness
 
             var dia = DialectFactory.instance<T>();
 
-            var ll = this.GetEntitysBySqlComm<T>(dia.SelectAllCommand() + " where " + Condition);
-
-            return ll;
+            return this.GetEntitysBySqlComm<T>(dia.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -851,7 +848,7 @@ namespace JALDERO.Bussiness
                          + EntityExtend.getTableName(this.entity) + ") A WHERE RowNumber > " + ((this.PageIndex - 1) * this.PageSize);
                 return new ObjectMapper(this.entity) { SqlComm = result }.DatatableToObject();
             }
-            catch (Exception e)
+            catch
             {
                 return null;
             }
@@ -868,8 +865,7 @@ namespace JALDERO.Bussiness
         {
             var obj = User.CreateInstance("JALDERO.Bussiness.Sys.BUser", "JALDERO.Bussiness.Sys", new object[] { User });
             var classType = obj.GetType();
-            var mi = classType.InvokeMember("GetUserFunctionDataRightCondition", BindingFlags.InvokeMethod, null, obj, new object[] { User.id, functionID, EntityName });
-            return mi as String;
+            return classType.InvokeMember("GetUserFunctionDataRightCondition", BindingFlags.InvokeMethod, null, obj, new object[] { User.id, functionID, EntityName }) as String;
         }
 
         /// <summary>
@@ -943,9 +939,7 @@ namespace JALDERO.Bussiness
                                func = check;
                                msg = func(entity);
                                ".Replace("{0}", en.role_script).Replace("[B]", "'");
-            var w = JALDERO.RuleEngine.Core.RoleRuntimeHost.CheckData(entity, s, page);
-            return w;
-          
+            return JALDERO.RuleEngine.Core.RoleRuntimeHost.CheckData(entity, s, page);
         }
 
         /// <summary>
@@ -963,7 +957,7 @@ namespace JALDERO.Bussiness
                     return "";
                 }
 
-                if (!string.IsNullOrEmpty(((DataTableBaseEntity)entity).TableKeyField))
+                if (!string.IsNullOrEmpty(dtb.TableKeyField))
                 {
                     return dtb.TableKeyField;
                 }

@@ -299,7 +299,7 @@ namespace JALDERO.Bussiness
                 obj.DataContext = (entity != null) ? entity.DataContext : obj.DataContext;
                 return obj.DatatableToObject<TEntity>();
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -318,7 +318,7 @@ namespace JALDERO.Bussiness
                 obj.SqlComm = SqlComm + " " + orderString;
                 return obj.GetDataBySqlComm();
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -343,7 +343,7 @@ namespace JALDERO.Bussiness
                 obj.SqlComm = SqlComm + " " + orderString;
                 return obj.DatatableToObject();
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -371,7 +371,7 @@ namespace JALDERO.Bussiness
                 obj.SqlComm = SqlComm;
                 return obj.DatatableToObject();
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }
@@ -402,7 +402,7 @@ namespace JALDERO.Bussiness
                 obj.SqlComm = SqlComm;
                 return obj.GetDataBySqlComm();
             }
-            catch (Exception ex)
+            catch
             {
                 return null;
             }

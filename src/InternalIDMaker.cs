@@ -93,8 +93,8 @@ namespace JALDERO.Bussiness
                 // front, as in 202401150001.
                 seq.num_length= type == "date" ? 4 : 9;
                 // A new sequence hands out 1, and 1 is stored so the next call returns 1 + step.
-                if (seq.cur_num != 0) rst = (int)seq.cur_num;
-                if (seq.num_length != 0) curNumLength = (int)seq.num_length;
+                if (seq.cur_num != 0) rst = seq.cur_num;
+                if (seq.num_length != 0) curNumLength = seq.num_length;
                 curPostposition = seq.post_postion;
                 curPreposition = seq.pre_position;
                 dal.entity = seq;
@@ -118,8 +118,8 @@ namespace JALDERO.Bussiness
             if (count > 0)
             {
                 t_sys_sequence entity = seqlist.First();
-                curseq = (int)entity.cur_num;
-                step = (int)entity.step;
+                curseq = entity.cur_num;
+                step = entity.step;
 
                 rst = curseq + step;
 
@@ -160,8 +160,8 @@ namespace JALDERO.Bussiness
                 seq.current_date = DateTime.Now;
                 seq.num_length = type == "date" ? 4 : 9;
                 seq.add_time = DateTime.Now;
-                if (seq.cur_num != 0) rst = (int)seq.cur_num;
-                if (seq.num_length != 0) curNumLength = (int)seq.num_length;
+                if (seq.cur_num != 0) rst = seq.cur_num;
+                if (seq.num_length != 0) curNumLength = seq.num_length;
                 curPostposition = seq.post_postion;
                 curPreposition = seq.pre_position;
                 dal.entity = seq;
