@@ -152,12 +152,12 @@ namespace JALDERO.Bussiness
         public static BaseBussnies CreateInstance(string entityName)
         {
             var b = new BaseBussnies();
-            var tenity = b.GetEntityByCondition<t_set_entity>("name='" + (entityName ?? "").Replace("'", "''") + "'");
-            if (tenity != null && tenity.bussiness_config != null)
+            var entityConfig = b.GetEntityByCondition<t_set_entity>("name='" + (entityName ?? "").Replace("'", "''") + "'");
+            if (entityConfig != null && entityConfig.bussiness_config != null)
             {
                 try
                 {
-                    string[] dllFile = tenity.bussiness_config.Split(',');
+                    string[] dllFile = entityConfig.bussiness_config.Split(',');
                     return Reflection.CreateInstance(dllFile[0], dllFile[1]) as BaseBussnies;
                 }
                 catch
@@ -381,8 +381,8 @@ namespace JALDERO.Bussiness
 
             try
             {
-                var dia = Dialects.GetDialect(entity);
-                var sql = dia.SelectCommand(id);
+                var dialect = Dialects.GetDialect(entity);
+                var sql = dialect.SelectCommand(id);
                 return GetEntityBySqlComm(sql) as BaseEntity;
             }
             catch
@@ -415,14 +415,14 @@ namespace JALDERO.Bussiness
             var result = string.Empty;
             try
             {
-                var Odr = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + "  ";
-                Odr = string.IsNullOrEmpty(Odr) ? " " : Odr + (Desc == "Yes" ? " Desc) " : " Asc) ");
-                if (Odr == " ")
+                var orderString = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + "  ";
+                orderString = string.IsNullOrEmpty(orderString) ? " " : orderString + (Desc == "Yes" ? " Desc) " : " Asc) ");
+                if (orderString == " ")
                 {
-                    Odr = "(order by id desc) ";
+                    orderString = "(order by id desc) ";
                 }
 
-                result = "SELECT TOP " + this.PageSize + " * FROM  (  " + "SELECT ROW_NUMBER() OVER" + Odr + " AS RowNumber,* FROM "
+                result = "SELECT TOP " + this.PageSize + " * FROM  (  " + "SELECT ROW_NUMBER() OVER" + orderString + " AS RowNumber,* FROM "
                          + EntityExtend.getTableName(this.entity) + (string.IsNullOrEmpty(Condition) ? string.Empty : " where " + Condition) + ") A WHERE RowNumber > "
                          + ((this.PageIndex - 1) * this.PageSize);
                 return new ObjectMapper(this.entity) { SqlComm = result }.GetDataBySqlComm();
@@ -497,8 +497,8 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual string GetSqlCommand(BaseEntity entity)
         {
-            var dia = Dialects.GetDialect(entity);
-            return dia.GetSqlCommand();
+            var dialect = Dialects.GetDialect(entity);
+            return dialect.GetSqlCommand();
         }
 
         /// <summary>
@@ -516,8 +516,8 @@ namespace JALDERO.Bussiness
             try
             {
                 SqlComm = this.iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + this.iTop, 1) : SqlComm;
-                var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
-                return new ObjectMapper(this.entity) { SqlComm = SqlComm + " " + odStr }.DatatableToObject();
+                var orderString = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
+                return new ObjectMapper(this.entity) { SqlComm = SqlComm + " " + orderString }.DatatableToObject();
             }
             catch
             {
@@ -538,8 +538,8 @@ namespace JALDERO.Bussiness
             try
             {
                 SqlComm = this.iTop > 0 ? new Regex("select", RegexOptions.IgnoreCase).Replace(SqlComm, "select top " + this.iTop, 1) : SqlComm;
-                var odStr = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
-                return new TObject<T>(SqlComm) { SqlComm = SqlComm + " " + odStr }.DatatableToObject<T>();
+                var orderString = this.Order == "" || this.Order == null ? "" : " Order by " + this.Order;
+                return new TObject<T>(SqlComm) { SqlComm = SqlComm + " " + orderString }.DatatableToObject<T>();
             }
             catch
             {
@@ -564,8 +564,8 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public string GetTableKey(string tableName)
         {
-            var tk = this.GetEntitys<TableInfoStruc>("TableName='" + tableName.Replace("'", "''") + "' and Substring(PKey,1,1)='Y'");
-            if (tk == null)
+            var keys = this.GetEntitys<TableInfoStruc>("TableName='" + tableName.Replace("'", "''") + "' and Substring(PKey,1,1)='Y'");
+            if (keys == null)
             {
                 if (tableName.IndexOf('.') > 0)
                 {
@@ -575,7 +575,7 @@ namespace JALDERO.Bussiness
                 return this.GetEntitys<t_set_datagrid>("entity='" + tableName.Replace("'", "''") + "'").First().name;
             }
 
-            return tk.FirstOrDefault() == null ? "ID" : tk.First().ColName;
+            return keys.FirstOrDefault() == null ? "ID" : keys.First().ColName;
         }
 
         /// <summary>
@@ -585,8 +585,8 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual DataTable GetDTByTable(string tableName)
         {
-            var odMapper = new ObjectMapper(null);
-            return odMapper.GetDataTableByTableName(tableName);
+            var mapper = new ObjectMapper(null);
+            return mapper.GetDataTableByTableName(tableName);
         }
 
         /// <summary>
@@ -618,8 +618,8 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual DataTable GetDTStuceByTable(string tableName)
         {
-            var odMapper = new ObjectMapper(null);
-            return odMapper.GetDTStrucByTableName(tableName);
+            var mapper = new ObjectMapper(null);
+            return mapper.GetDTStrucByTableName(tableName);
         }
 
         /// <summary>
@@ -629,9 +629,9 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public DataTable CreateDataTable(string tableName)
         {
-            var insp = this.GetTableInfoStruc(tableName);
+            var tableInfo = this.GetTableInfoStruc(tableName);
             var dt = new DataTable();
-            foreach (var item in insp)
+            foreach (var item in tableInfo)
             {
                 dt.Columns.Add(item.ColName, Globals.CovertDBType(item.CType));
             }
@@ -650,8 +650,8 @@ namespace JALDERO.Bussiness
             var result = string.Empty;
             try
             {
-                var Odr = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + " ) ";
-                result = "SELECT TOP " + this.PageSize + " * FROM  (  " + "SELECT ROW_NUMBER() OVER" + Odr + " AS RowNumber,* FROM " + EntityExtend.getTableName(this.entity)
+                var orderString = string.IsNullOrEmpty(Order) ? "" : "( Order by " + this.Order + " ) ";
+                result = "SELECT TOP " + this.PageSize + " * FROM  (  " + "SELECT ROW_NUMBER() OVER" + orderString + " AS RowNumber,* FROM " + EntityExtend.getTableName(this.entity)
                          + (string.IsNullOrEmpty(Condition) ? string.Empty : " where " + Condition) + ") A WHERE RowNumber > " + ((this.PageIndex - 1) * this.PageSize) + " order by RowNumber";
                 return new ObjectMapper(this.entity) { SqlComm = result }.DatatableToObject();
             }
@@ -668,9 +668,9 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual IList<BaseEntity> GetEntitysByCondition(string Condition)
         {
-            var dia = Dialects.GetDialect(this.entity);
+            var dialect = Dialects.GetDialect(this.entity);
 
-            return this.GetEntitysBySqlComm(dia.SelectAllCommand() + " where " + Condition);
+            return this.GetEntitysBySqlComm(dialect.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -680,14 +680,14 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public DataTable CreateDataTable(string tableName, out IList<TableInfoStruc> tf)
         {
-            var insp = this.GetTableInfoStruc(tableName);
+            var tableInfo = this.GetTableInfoStruc(tableName);
             var dt = new DataTable();
-            foreach (var item in insp)
+            foreach (var item in tableInfo)
             {
                 dt.Columns.Add(item.ColName, Globals.CovertDBType(item.CType));
             }
 
-            tf = insp;
+            tf = tableInfo;
             return dt;
         }
 
@@ -699,19 +699,19 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual DataTable GetSingleRowDT(string tableName, string Json)
         {
-            var result = Globals.ConvertToDictionary(Json);
+            var fields = Globals.ConvertToDictionary(Json);
             IList<TableInfoStruc> tf;
-            var Temp = this.CreateDataTable(tableName, out tf);
-            var dr = Temp.NewRow();
-            foreach (var field in result)
+            var dt = this.CreateDataTable(tableName, out tf);
+            var dr = dt.NewRow();
+            foreach (var field in fields)
             {
-                var w = tf.Where(p => p.ColName == field.Key).Select(p => p.CType).FirstOrDefault();
-                dr[field.Key] = Globals.CovertValue(w, field.Value as string);
+                var colType = tf.Where(p => p.ColName == field.Key).Select(p => p.CType).FirstOrDefault();
+                dr[field.Key] = Globals.CovertValue(colType, field.Value as string);
             }
 
-            Temp.Rows.Add(dr);
+            dt.Rows.Add(dr);
 
-            return Temp;
+            return dt;
         }
 
         #region 获取实体列表
@@ -722,9 +722,9 @@ namespace JALDERO.Bussiness
         /// <returns>实体列表</returns>
         public virtual IList<BaseEntity> GetEntitys()
         {
-            var dia = Dialects.GetDialect(this.entity);
+            var dialect = Dialects.GetDialect(this.entity);
 
-            return this.GetEntitysBySqlComm(dia.SelectAllCommand());
+            return this.GetEntitysBySqlComm(dialect.SelectAllCommand());
         }
 
         /// <summary>
@@ -732,9 +732,9 @@ namespace JALDERO.Bussiness
         /// </summary>
         public virtual IList<T> GetEntitys<T>()
         {
-            var dia = DialectFactory.instance<T>();
+            var dialect = DialectFactory.instance<T>();
 
-            return this.GetEntitysBySqlComm<T>(dia.SelectAllCommand());
+            return this.GetEntitysBySqlComm<T>(dialect.SelectAllCommand());
         }
 
         #endregion 获取实体列表
@@ -751,8 +751,8 @@ namespace JALDERO.Bussiness
                 return this.GetEntitys();
             }
 
-            var dia = Dialects.GetDialect(this.entity);
-            return this.GetEntitysBySqlComm(dia.SelectAllCommand() + " where " + Condition);
+            var dialect = Dialects.GetDialect(this.entity);
+            return this.GetEntitysBySqlComm(dialect.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -768,9 +768,9 @@ namespace JALDERO.Bussiness
                 return this.GetEntitys<T>();
             }
 
-            var dia = DialectFactory.instance<T>();
+            var dialect = DialectFactory.instance<T>();
 
-            return this.GetEntitysBySqlComm<T>(dia.SelectAllCommand() + " where " + Condition);
+            return this.GetEntitysBySqlComm<T>(dialect.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -800,8 +800,8 @@ namespace JALDERO.Bussiness
 
             for (var i = 0; i < id.Length; i++)
             {
-                var w = this.GetEntityById(id[i]);
-                iList.Add(w);
+                var found = this.GetEntityById(id[i]);
+                iList.Add(found);
             }
 
             return iList;
@@ -814,9 +814,9 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual object GetEntityByCondition(string Condition)
         {
-            var dia = Dialects.GetDialect(entity);
+            var dialect = Dialects.GetDialect(entity);
 
-            return this.GetEntityBySqlComm(dia.SelectAllCommand() + " where " + Condition);
+            return this.GetEntityBySqlComm(dialect.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -827,9 +827,9 @@ namespace JALDERO.Bussiness
         /// <returns></returns>
         public virtual T GetEntityByCondition<T>(string Condition)
         {
-            var dia = DialectFactory.instance<T>();
+            var dialect = DialectFactory.instance<T>();
 
-            return this.GetEntityBySqlComm<T>(dia.SelectAllCommand() + " where " + Condition);
+            return this.GetEntityBySqlComm<T>(dialect.SelectAllCommand() + " where " + Condition);
         }
 
         /// <summary>
@@ -842,9 +842,9 @@ namespace JALDERO.Bussiness
             var result = string.Empty;
             try
             {
-                var Odr = this.Order == "" || this.Order == null ? "" : "( Order by " + this.Order + "  ";
-                Odr = Odr == "" ? " " : Odr + (this.Desc == "Yes" ? " Desc) " : " Asc) ");
-                result = "SELECT TOP " + this.PageSize + " * FROM  (   " + "SELECT ROW_NUMBER() OVER" + Odr + " AS RowNumber,* FROM "
+                var orderString = this.Order == "" || this.Order == null ? "" : "( Order by " + this.Order + "  ";
+                orderString = orderString == "" ? " " : orderString + (this.Desc == "Yes" ? " Desc) " : " Asc) ");
+                result = "SELECT TOP " + this.PageSize + " * FROM  (   " + "SELECT ROW_NUMBER() OVER" + orderString + " AS RowNumber,* FROM "
                          + EntityExtend.getTableName(this.entity) + ") A WHERE RowNumber > " + ((this.PageIndex - 1) * this.PageSize);
                 return new ObjectMapper(this.entity) { SqlComm = result }.DatatableToObject();
             }
@@ -918,19 +918,19 @@ namespace JALDERO.Bussiness
 
         public string RunScript(BaseEntity entity, object page)
         {
-            t_set_entity en = null;
+            t_set_entity entityConfig = null;
             if (entity is DataTableBaseEntity)
             {
-                en = this.GetEntityByCondition<t_set_entity>("name='" + (entity.GetTableName() ?? "").Replace("'", "''") + "'");
+                entityConfig = this.GetEntityByCondition<t_set_entity>("name='" + (entity.GetTableName() ?? "").Replace("'", "''") + "'");
             }
             else
             {
-                en = this.GetEntityByCondition<t_set_entity>("name='" + entity.GetType().Name + "'");
+                entityConfig = this.GetEntityByCondition<t_set_entity>("name='" + entity.GetType().Name + "'");
             }
 
-            if (en == null)
+            if (entityConfig == null)
                 return "";
-            if (string.IsNullOrEmpty(en.role_script))
+            if (string.IsNullOrEmpty(entityConfig.role_script))
                 return "";
             string s = @"msg='';
                                function check(e){
@@ -938,7 +938,7 @@ namespace JALDERO.Bussiness
                                    }
                                func = check;
                                msg = func(entity);
-                               ".Replace("{0}", en.role_script).Replace("[B]", "'");
+                               ".Replace("{0}", entityConfig.role_script).Replace("[B]", "'");
             return JALDERO.RuleEngine.Core.RoleRuntimeHost.CheckData(entity, s, page);
         }
 
@@ -962,9 +962,9 @@ namespace JALDERO.Bussiness
                     return dtb.TableKeyField;
                 }
 
-                TableInfoStruc w =
+                TableInfoStruc keyColumn =
                     this.GetEntityByCondition<TableInfoStruc>("TableName='" + dtb.TableName.Replace("'", "''") + "' and sort='1'");
-                if (w == null)
+                if (keyColumn == null)
                 {
                     string key = new BaseBussnies { Order = "sort", Desc = "No" }.GetEntitys<t_set_entity>("table_name='" + dtb.TableName.Replace("'", "''") + "'")?.FirstOrDefault()?.key_field;
                     if (string.IsNullOrEmpty(key))
@@ -975,7 +975,7 @@ namespace JALDERO.Bussiness
                     return key;
                 }
 
-                return w.ColName;
+                return keyColumn.ColName;
             }
 
             var t = entity.GetType();
@@ -1010,11 +1010,11 @@ namespace JALDERO.Bussiness
         {
             var KeyName = new string[2];
 
-            var k = this.GetEntityByCondition<TableInfoStruc>("TableName='" + (tableName ?? "").Replace("'", "''") + "' and Substring(PKey,1,1)='Y'");
-            if (k != null)
+            var keyColumn = this.GetEntityByCondition<TableInfoStruc>("TableName='" + (tableName ?? "").Replace("'", "''") + "' and Substring(PKey,1,1)='Y'");
+            if (keyColumn != null)
             {
-                KeyName[0] = k.ColName;
-                KeyName[1] = k.CType;
+                KeyName[0] = keyColumn.ColName;
+                KeyName[1] = keyColumn.CType;
             }
             else
             {

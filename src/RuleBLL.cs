@@ -15,13 +15,13 @@ namespace JALDERO.Bussiness
             try
             {
                 this.BeforeInsert();
-                var k = base.Insert();
-                if (k)
+                var inserted = base.Insert();
+                if (inserted)
                 {
                     this.AfterInsert();
                 }
 
-                return k;
+                return inserted;
             }
             catch
             {
