@@ -1111,6 +1111,6 @@ namespace JALDERO.Bussiness
             return result;
         }
 
-        #endregion 删除
+        #endregion 获取实体列表
     }
 }

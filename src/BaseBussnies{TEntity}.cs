@@ -1,4 +1,3 @@
-using JALDERO.SPL.Factory;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,5 @@
 using System;
 using JALDERO.DBModule;
-using JALDERO.Bussiness;
 using JALDERO.Common;
 
 namespace JALDERO.Bussiness

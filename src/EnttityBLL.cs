@@ -1,5 +1,4 @@
 using JALDERO.DBModule;
-using JALDERO.Common;
 
 namespace JALDERO.Bussiness
 {
